@@ -54,10 +54,12 @@ namespace Memcached.ClientLibrary
                 byte[] data = new byte[int.Parse(reply[3]) + 2];
                 stream.ReadExactly(data);
                 ReadLine(stream);
-                string text = Encoding.UTF8.GetString(data, 0, data.Length - 2);
-                // flags 1: the value's type name, a line break, then the value as JSON
-                string[] typeAndJson = text.Split('\n', 2);
-                value = reply[2] == "0" ? text : JsonSerializer.Deserialize(typeAndJson[1], Type.GetType(typeAndJson[0]));
+                value = Encoding.UTF8.GetString(data, 0, data.Length - 2);
+                if (reply[2] == "1") {
+                    // flags 1: the value's type name, a line break, then the value as JSON
+                    string[] typeAndJson = ((string)value).Split('\n', 2);
+                    value = JsonSerializer.Deserialize(typeAndJson[1], Type.GetType(typeAndJson[0]));
+                }
             }
 
             pool.Return(server, stream);
