@@ -61,11 +61,12 @@ namespace MemcachedTest.Tests
         }
 
         [Fact]
-        public void SetStoresOnlyANewKeyAndAnIntStaysAnInt()
+        public void SetOverwritesAKeyAndAnIntStaysAnInt()
         {
+            Assert.Equal(0, cache.Get<int>("number"));
             Assert.True(cache.Set("number", 42));
-            Assert.False(cache.Set("number", 43));
-            Assert.Equal(42, cache.Get<int>("number"));
+            Assert.True(cache.Set("number", 43));
+            Assert.Equal(43, cache.Get<int>("number"));
         }
 
         [Fact]

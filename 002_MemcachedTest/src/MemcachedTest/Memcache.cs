@@ -61,37 +61,21 @@ namespace MemcachedTest
 
         public bool Set(string argKey, object argValue)
         {
-            if (ContainKey(argKey)) {
-                return false;
-            }
-
             return client.Set(argKey, argValue);
         }
 
         public bool Set(string argKey, object argValue, DateTime argDateExpiration)
         {
-            if (ContainKey(argKey)) {
-                return false;
-            }
-
             return client.Set(argKey, argValue, argDateExpiration);
         }
 
         public bool Set<T>(string argKey, T entity) where T : class
         {
-            if (ContainKey(argKey)) {
-                return false;
-            }
-
             return client.Set(argKey, entity);
         }
 
         public bool Set<T>(string argKey, T entity, DateTime argDateExpiration) where T : class
         {
-            if (ContainKey(argKey)) {
-                return false;
-            }
-
             return client.Set(argKey, entity, argDateExpiration);
         }
 
@@ -123,7 +107,10 @@ namespace MemcachedTest
         public T Get<T>(string argKey)
         {
             T entity = default(T);
-            entity = (T)client.Get(argKey);
+            object value = client.Get(argKey);
+            if (value != null) {
+                entity = (T)value;
+            }
             return entity;
         }
 
