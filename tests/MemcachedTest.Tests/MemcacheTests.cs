@@ -37,7 +37,7 @@ namespace MemcachedTest.Tests
         }
 
         [Fact]
-        public void Program001PrintsEachResult()
+        public void MembercachedTest2PrintsEachResult()
         {
             string[] lines = RunMain("MembercachedTest2");
             Assert.Equal(new[] { "value1", "Replay new Key1", "key2不存在，设置新值", "删除之后的数据: ", "新数据三内容", "过期: " },
@@ -45,7 +45,7 @@ namespace MemcachedTest.Tests
         }
 
         [Fact]
-        public void Program002PrintsEachResult()
+        public void MemcachedTestPrintsEachResult()
         {
             string[] lines = RunMain("MemcachedTest");
             Assert.Equal(new[] { "value1", "value2", "value1 value2" }, new[] { lines[1], lines[3], lines[4] });
